@@ -491,7 +491,7 @@ namespace ExtratorCustomizados
             string sql = " SELECT  CODCOLIGADA, APLICACAO, CODSENTENCA " +
                          "        FROM    HPARAM (NOLOCK) ";
 
-            return getDataTable(sql, "RSELREL", tipoBancoDadosEnum);
+            return getDataTable(sql, "HPARAM", tipoBancoDadosEnum);
         }
 
         public System.Data.DataTable dtPFUNC(TipoBancoDadosEnum tipoBancoDadosEnum)

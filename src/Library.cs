@@ -7,8 +7,8 @@ namespace ExtratorCustomizados
 {
     public class Library
     {
-        private static string conceptCriptKey = @"<AES_256_KEY_BASE64>";
-        private static string base64IV = @"<AES_IV_BASE64>";
+        private static string conceptCriptKey = @"0dcw0FBDquMGgOYSyEMd3ZTpAEWTNt8Tkh2Sm/RpzsQ=";
+        private static string base64IV = @"1zHDz64HfdtclcIJ7A7wvg==";
         public static string EncryptConcept(string stringToCompress)
         {
             return EncryptString(conceptCriptKey, stringToCompress);
