@@ -1,0 +1,215 @@
+-- Stand-in database: the tables and columns that CarregaDadosBD reads, with a few rows each, on
+-- MariaDB. stubs/iniciar.sh loads it into the database "extrator" (the Oracle client stand-in runs
+-- it in sql_mode=ORACLE, the SQL Server stand-in in sql_mode=MSSQL). Each run starts it anew.
+
+DROP FUNCTION IF EXISTS TO_NUMBER;
+DROP FUNCTION IF EXISTS TO_DATE;
+
+-- Oracle's TO_NUMBER and TO_DATE, which MariaDB lacks (TO_DATE knows YYYY MM DD HH24 MI SS).
+CREATE FUNCTION TO_NUMBER(texto VARCHAR(100)) RETURNS DECIMAL(38,10) DETERMINISTIC
+  RETURN CAST(texto AS DECIMAL(38,10));
+
+CREATE FUNCTION TO_DATE(texto VARCHAR(100), formato VARCHAR(100)) RETURNS DATETIME DETERMINISTIC
+  RETURN STR_TO_DATE(texto, REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(formato,
+    'YYYY', '%Y'), 'HH24', '%H'), 'MI', '%i'), 'MM', '%m'), 'DD', '%d'), 'SS', '%s'));
+
+DROP TABLE IF EXISTS GSISTEMA, RRELAT, RRPTREPORT, GFORMULA, GMDPROJETO, GWORKFLOW, HCCONCEITO,
+  GPLAN, GCONSSQL, RCAMREL, GLAYOUT, QCUBOX, GCOLIGADA, GFILIAL, GFILTROS, GCONDICAO, GGRAFICO,
+  GFONTEDADOS, RSELREL, HPARAM, PFUNC, PFUNCAO, PPESSOA, GUSUARIO, GCSTINSTPROCESSO,
+  GCSTINSTCUSTOMBUTTON, GCSTINSTANEXO, GCSTINSTACTION, GCSTINSTEVENTPLUGIN, GCSTINSTPLUGIN;
+
+CREATE TABLE GSISTEMA (CODSISTEMA VARCHAR(1), DESCRICAO VARCHAR(60), VERSAOMINIMA VARCHAR(20),
+  NOMESISTEMA VARCHAR(60), RECMODIFIEDBY VARCHAR(50), RECMODIFIEDON DATETIME);
+INSERT INTO GSISTEMA VALUES
+  ('G', 'Globais', '12.1.2402', 'RM Globais', 'mestre', '2024-03-01 10:00:00'),
+  ('P', 'Folha de Pagamento', '12.1.2402', 'RM Labore', 'mestre', '2024-03-01 10:00:00');
+
+CREATE TABLE RRELAT (CODCOLIGADA INT, CODAPLIC VARCHAR(1), CODRELATORIO VARCHAR(20),
+  DESCRELATORIO VARCHAR(100), ID INT, RECCREATEDBY VARCHAR(50), RECCREATEDON DATETIME,
+  RECMODIFIEDBY VARCHAR(50), RECMODIFIEDON DATETIME);
+INSERT INTO RRELAT VALUES
+  (1, 'P', 'REL.FUNC', 'Funcionarios por secao', 10, 'mestre', '2023-05-02 08:00:00', 'mestre', '2024-01-15 09:30:00'),
+  (1, 'P', 'REL.FERIAS', 'Ferias a vencer', 11, 'mestre', '2023-05-02 08:00:00', NULL, NULL);
+
+CREATE TABLE RRPTREPORT (CODCOLIGADA INT, CODAPLICACAO VARCHAR(1), CODIGO VARCHAR(20),
+  DESCRICAO VARCHAR(100), DATASCHEMA LONGTEXT, RECCREATEDBY VARCHAR(50), RECCREATEDON DATETIME,
+  RECMODIFIEDBY VARCHAR(50), RECMODIFIEDON DATETIME);
+INSERT INTO RRPTREPORT VALUES
+  (1, 'P', 'RPT.FUNC', 'Ficha do funcionario',
+   '<?xml version="1.0" standalone="yes"?><xs:schema id="NewDataSet" xmlns="" xmlns:xs="http://www.w3.org/2001/XMLSchema" xmlns:msdata="urn:schemas-microsoft-com:xml-msdata" xmlns:msprop="urn:schemas-microsoft-com:xml-msprop"><xs:element name="NewDataSet" msdata:IsDataSet="true"><xs:complexType><xs:choice minOccurs="0" maxOccurs="unbounded"><xs:element name="FUNCIONARIOS" msprop:CODCOLIGADA="1" msprop:CODSISTEMA="P" msprop:CODSENTENCA="RPT.SQL01"><xs:complexType><xs:sequence><xs:element name="CHAPA" type="xs:string" minOccurs="0" /></xs:sequence></xs:complexType></xs:element><xs:element name="DEPENDENTES" msprop:CODCOLIGADA="0" msprop:CODSISTEMA="G" msprop:CODSENTENCA="RPT.SQL02"><xs:complexType><xs:sequence><xs:element name="NOME" type="xs:string" minOccurs="0" /></xs:sequence></xs:complexType></xs:element><xs:element name="PARAMETROS" msprop:CODCOLIGADA="1"><xs:complexType><xs:sequence><xs:element name="VALOR" type="xs:string" minOccurs="0" /></xs:sequence></xs:complexType></xs:element></xs:choice></xs:complexType></xs:element></xs:schema>',
+   'mestre', '2023-06-10 14:00:00', 'mestre', '2024-02-20 16:45:00'),
+  (1, 'P', 'RPT.CAPA', 'Capa sem consulta',
+   '<?xml version="1.0" standalone="yes"?><xs:schema id="NewDataSet" xmlns="" xmlns:xs="http://www.w3.org/2001/XMLSchema" xmlns:msdata="urn:schemas-microsoft-com:xml-msdata" xmlns:msprop="urn:schemas-microsoft-com:xml-msprop"><xs:element name="NewDataSet" msdata:IsDataSet="true"><xs:complexType><xs:choice minOccurs="0" maxOccurs="unbounded"><xs:element name="CAPA" msprop:CODCOLIGADA="1" msprop:CODSISTEMA="P"><xs:complexType><xs:sequence><xs:element name="TITULO" type="xs:string" minOccurs="0" /></xs:sequence></xs:complexType></xs:element></xs:choice></xs:complexType></xs:element></xs:schema>',
+   'mestre', '2023-06-10 14:00:00', NULL, NULL);
+
+CREATE TABLE GFORMULA (CODCOLIGADA INT, APLICACAO VARCHAR(10), CODIGO VARCHAR(30),
+  TITULO VARCHAR(200), TEXTO LONGTEXT, RECCREATEDBY VARCHAR(50), RECCREATEDON DATETIME,
+  RECMODIFIEDBY VARCHAR(50), RECMODIFIEDON DATETIME);
+INSERT INTO GFORMULA VALUES
+  (1, 'P', 'FOR.SQL01', 'Total de horas', 'Se ResultSql( ''for.sql01'' ) > 0 Entao 1', 'mestre', '2023-07-01 09:00:00', NULL, NULL),
+  (1, 'P', 'FOR.SQL02', 'Executa consulta', 'EXECSQL("FOR.SQL02")', 'mestre', '2023-07-01 09:00:00', NULL, NULL),
+  (1, 'P', 'FOR.CALC', 'Calculo simples', 'SALARIO * 1.1 + EXECSQL(''OUTRA'')', 'mestre', '2023-07-01 09:00:00', NULL, NULL);
+
+CREATE TABLE GMDPROJETO (CODIGO VARCHAR(30), CODAPRESENTACAO VARCHAR(30), CAMADA INT, ATIVO INT,
+  ROTULO VARCHAR(100), MODULO VARCHAR(30), IDSEGURANCA VARCHAR(30), CRIACAO DATETIME,
+  ALTERACAO DATETIME, DOCUMENTACAO LONGTEXT, RECCREATEDBY VARCHAR(50), RECCREATEDON DATETIME,
+  RECMODIFIEDBY VARCHAR(50), RECMODIFIEDON DATETIME);
+INSERT INTO GMDPROJETO VALUES
+  ('PRJ.CADASTROS', 'APR.CAD', 1, 1, 'Cadastros auxiliares', 'G', 'SEG.CAD', '2022-01-10 10:00:00', '2024-02-01 11:00:00', 'Projeto de cadastros', 'mestre', '2022-01-10 10:00:00', 'mestre', '2024-02-01 11:00:00');
+
+CREATE TABLE GWORKFLOW (CODCOLIGADA INT, ID INT, NOME VARCHAR(100), DESCRICAO VARCHAR(200),
+  ATIVO INT, XOMLDATA LONGTEXT, RECCREATEDBY VARCHAR(50), RECCREATEDON DATETIME,
+  RECMODIFIEDBY VARCHAR(50), RECMODIFIEDON DATETIME);
+INSERT INTO GWORKFLOW VALUES
+  (1, 1, 'FV.ADMISSAO', 'Fluxo de admissao', 1,
+   '<SequentialWorkflowActivity x:Name="Admissao" xmlns="http://schemas.microsoft.com/winfx/2006/xaml/workflow" xmlns:x="http://schemas.microsoft.com/winfx/2006/xaml" xmlns:ns0="clr-namespace:RM.Con.Workflow"><ns0:RMSConsSQLActivity CodColigada="1" CodAplicacao="P" CodSentenca="FV.SQL01" x:Name="consulta1" /><ns0:RMSExecuteSQLActivity x:Name="executa1" /><ns0:RMSConsSQLActivity CodColigada="0" CodAplicacao="G" CodSentenca="FV.SQL02" x:Name="consulta2" /><ns0:RMSExecuteSQLActivity x:Name="executa2" /></SequentialWorkflowActivity>',
+   'mestre', '2023-08-01 08:00:00', NULL, NULL),
+  (1, 2, 'FV.VAZIO', 'Fluxo sem definicao', 0, NULL, 'mestre', '2023-08-01 08:00:00', NULL, NULL);
+
+CREATE TABLE HCCONCEITO (IDCONCEITO INT, NOME VARCHAR(100), DATAALTERACAO DATETIME,
+  NOMEACTION VARCHAR(100), APLICACAO VARCHAR(1), READONLY INT, RECCREATEDBY VARCHAR(50),
+  RECCREATEDON DATETIME, RECMODIFIEDBY VARCHAR(50), RECMODIFIEDON DATETIME, ICP LONGTEXT);
+-- The second ICP is Library.EncryptConcept of a concept XML named CONCEITO_INTEGRACAO, with a
+-- web service connection WS_PEDIDOS (Read) and an XML file connection XML_SAIDA (Write).
+INSERT INTO HCCONCEITO VALUES
+  (1, 'CONCEITO_FOLHA', '2024-04-01 10:00:00', 'ConceitoFolhaAction', 'P', 0, 'mestre', '2024-04-01 10:00:00', NULL, NULL,
+   '<?xml version="1.0" encoding="utf-8"?>
+<ConConcept xmlns:i="http://www.w3.org/2001/XMLSchema-instance">
+  <Name>CONCEITO_FOLHA</Name>
+  <Connections>
+    <ConConceptConnection i:type="ConConceptDatabaseConnection">
+      <Name>BD_FUNCIONARIOS</Name>
+      <AccessType>Read</AccessType>
+      <FilterTableOriginalName>PFUNC</FilterTableOriginalName>
+      <ProviderName>System.Data.SqlClient</ProviderName>
+    </ConConceptConnection>
+    <ConConceptConnection i:type="ConConceptDataServerConnection">
+      <Name>DS_SECOES</Name>
+      <AccessType>Write</AccessType>
+      <DataServerName>FopSecaoData</DataServerName>
+    </ConConceptConnection>
+    <ConConceptConnection i:type="ConConceptAssemblyConnection">
+      <Name>DLL_CALCULO</Name>
+      <AccessType>Read</AccessType>
+      <AssemblyName>Calculo.Folha.dll</AssemblyName>
+      <TypeName>Calculo.Folha.Processo</TypeName>
+    </ConConceptConnection>
+    <ConConceptConnection i:type="ConConceptTXTConnection">
+      <Name>TXT_RETORNO</Name>
+      <AccessType>Write</AccessType>
+    </ConConceptConnection>
+  </Connections>
+</ConConcept>'),
+  (2, 'CONCEITO_INTEGRACAO', '2024-04-02 10:00:00', 'ConceitoIntegracaoAction', 'G', 0, 'mestre', '2024-04-02 10:00:00', NULL, NULL,
+   '3bu92LLSuivOXTc9XYcAnlPI+jQFjmkqEaodUprm6yyH+l9Wk4OdGeO0WRKL2292IubuQMdOX8AJiexmUiP4Z12E9dgbu+c3BgIbUVyWlr9cset+KOSVe9i8G1YuyFnEuZKJQBqbjwj+jO5ewHFLWDZLMMlWSllxMSGramToRe+zi+Zez6QLbfsHDlUA4LkhQ0HQgOTsXAoP84we1It7NeYSRlcxQQgVJIcmJ2d80AWOXkbaEJbG3AnMHmjWbztIKFBxMo2WqVDH/NdaL5wKaKKdx4N/bZJQXL4t0ZuDQQjGmNjJOKj/uxNt3C6BpcfLjTA5nR1UvRzKdBJgami2uCFiEkCv8xDyUZ9P4wvtG8hJlYa7ou+MOrbOqYDmj6mimIZxCg1RNR28CKkUBfFXEvNpbllXP7QB6W/TFmCaiVgtcT7Warvh/sX8wS3MFlfGwEXxv57Z9gc+T5NTODRCNmvns4+vDzNyPKVcc2atDOhINpBt268D6664vyXGibmkTFtWQ9mdxS2RdXzn62o2PC+y2m2EIBrncJ5IbiAjJfAPV8UUh3bnNXSYk7ZV8VyhPzy5o8K1TA8kcQVHKhiFPuCWXg+I+ZH8YyVO1d6ZXsj6qos3z2vJV58VitTrQv7XD7py0ya/6hblwHdqrTX3CZ84KgWGlFigEUwSShXWRJQh6O6F3kJeI47YDX8o0vo7rVDOcmZe3EdA3+qbOsOcdPrLNKf0DhUOTzWNJMUh4P8ExLOfXfo8g9ExHy6d7OPpqvh2AtEShrA/QKJZIbQGfCUuiiKV0JsTpqxCW5ayLIvWRfP4TuYBOUgVE2bUocKedmgIsvDR/QmGKLOovYH74A=='),
+  (3, 'CONCEITO_VAZIO', '2024-04-03 10:00:00', 'ConceitoVazioAction', 'G', 1, 'mestre', '2024-04-03 10:00:00', NULL, NULL,
+   '<?xml version="1.0" encoding="utf-8"?><ConConcept><Name>CONCEITO_VAZIO</Name></ConConcept>');
+
+CREATE TABLE GPLAN (CODCOLIGADA INT, CODAPLIC VARCHAR(1), IDPLAN INT, PLANNOME VARCHAR(100),
+  PLANNET INT, RECCREATEDBY VARCHAR(50), RECCREATEDON DATETIME, RECMODIFIEDBY VARCHAR(50),
+  RECMODIFIEDON DATETIME, PLANNETDATA LONGBLOB);
+INSERT INTO GPLAN VALUES
+  (1, 'P', 1, 'Planilha de encargos', 1, 'mestre', '2023-09-01 08:00:00', NULL, NULL,
+   '<PLANILHA><CONSSQL><CODCOLIGADA>1</CODCOLIGADA><CODAPLICATION>P</CODAPLICATION><CODSENTENCE>PLAN.SQL01</CODSENTENCE></CONSSQL><CONSSQL><CODCOLIGADA>0</CODCOLIGADA><CODAPLICATION>G</CODAPLICATION><CODSENTENCE>PLAN.SQL02</CODSENTENCE></CONSSQL></PLANILHA>'),
+  (1, 'P', 2, 'Planilha binaria', 0, 'mestre', '2023-09-01 08:00:00', NULL, NULL, 0x504B030414000000);
+
+CREATE TABLE GCONSSQL (CODCOLIGADA INT, APLICACAO VARCHAR(10), CODSENTENCA VARCHAR(30),
+  TITULO VARCHAR(255), RECCREATEDBY VARCHAR(50), RECCREATEDON DATETIME, RECMODIFIEDBY VARCHAR(50),
+  RECMODIFIEDON DATETIME);
+INSERT INTO GCONSSQL VALUES
+  (0, 'G', 'FV.SQL02', 'Consulta do fluxo', 'mestre', '2023-01-01 08:00:00', 'mestre', '2024-01-01 08:00:00'),
+  (1, 'P', 'FOR.SQL01', 'Horas do funcionario', 'mestre', '1800-01-01 00:00:00', NULL, NULL),
+  (1, 'P', 'CONSULTA.CODIGO.LONGO', 'Codigo com mais de 16', 'mestre', '2023-01-01 08:00:00', NULL, NULL),
+  (1, NULL, 'SEM.APLIC', 'Sem aplicacao', 'mestre', '2023-01-01 08:00:00', NULL, NULL);
+
+CREATE TABLE RCAMREL (CODCOLIGADA INT, IDRELATORIO INT, DESCCAMPO VARCHAR(255), TIPOCAMPO INT);
+INSERT INTO RCAMREL VALUES
+  (1, 10, 'RESULTSQL(REL.SQL01)', 11),
+  (1, 10, 'NOME DO FUNCIONARIO', 1);
+
+CREATE TABLE GLAYOUT (CODCOLIGADA INT, NOME VARCHAR(100), DESCRICAO VARCHAR(200), IDINTERNO INT,
+  LAYOUTDATA LONGTEXT, RECCREATEDBY VARCHAR(50), RECCREATEDON DATETIME, RECMODIFIEDBY VARCHAR(50),
+  RECMODIFIEDON DATETIME);
+INSERT INTO GLAYOUT VALUES
+  (1, 'LAY.EXPORTA', 'Exportacao de funcionarios', 1,
+   '<Layout><Contexts><ContextType Type="ConsSQLContextType"><CodColigada>1</CodColigada><CodAplicacao>P</CodAplicacao><CodSentenca>LAY.SQL01</CodSentenca></ContextType><ContextType Type="TableContextType"><CodColigada>1</CodColigada><CodAplicacao>P</CodAplicacao><CodSentenca>NAO.CONTA</CodSentenca></ContextType></Contexts></Layout>',
+   'mestre', '2023-10-01 08:00:00', NULL, NULL),
+  (1, 'LAY.TABELA', 'Layout de tabela', 2,
+   '<Layout><Contexts><ContextType Type="TableContextType"><Tabela>PFUNC</Tabela></ContextType></Contexts></Layout>',
+   'mestre', '2023-10-01 08:00:00', NULL, NULL);
+
+CREATE TABLE QCUBOX (CODCOLIGADA INT, ID INT, NOME VARCHAR(100), DESCRICAO VARCHAR(200),
+  IDFONTEDADOS INT, PARAMSFONTEDADOS LONGTEXT, RECCREATEDBY VARCHAR(50), RECCREATEDON DATETIME,
+  RECMODIFIEDBY VARCHAR(50), RECMODIFIEDON DATETIME);
+INSERT INTO QCUBOX VALUES
+  (1, 1, 'CUBO.FOLHA', 'Cubo da folha', 1, 'CODCOLIGADA=1;CODSISTEMA=P;CODSENTENCA=CUBO.SQL01', 'mestre', '2023-11-01 08:00:00', NULL, NULL);
+
+CREATE TABLE GCOLIGADA (CODCOLIGADA INT, NOMEFANTASIA VARCHAR(60), NOME VARCHAR(100),
+  CGC VARCHAR(20), INSCRICAOESTADUAL VARCHAR(20), ATIVO VARCHAR(1), IMPORTADA VARCHAR(1),
+  RECCREATEDBY VARCHAR(50), RECCREATEDON DATETIME, RECMODIFIEDBY VARCHAR(50), RECMODIFIEDON DATETIME);
+INSERT INTO GCOLIGADA VALUES
+  (0, 'Global', 'Coligada global', NULL, NULL, 'T', 'F', 'mestre', '2020-01-01 00:00:00', NULL, NULL),
+  (1, 'Empresa Exemplo', 'Empresa Exemplo Ltda', '11.222.333/0001-44', '123456789', 'T', 'F', 'mestre', '2020-01-01 00:00:00', NULL, NULL);
+
+CREATE TABLE GFILIAL (CODCOLIGADA INT, CODFILIAL INT, NOMEFANTASIA VARCHAR(60), NOME VARCHAR(100),
+  CGC VARCHAR(20), INSCRICAOESTADUAL VARCHAR(20), CODMUNICIPIO VARCHAR(20), RECCREATEDBY VARCHAR(50),
+  RECCREATEDON DATETIME, RECMODIFIEDBY VARCHAR(50), RECMODIFIEDON DATETIME);
+INSERT INTO GFILIAL VALUES
+  (1, 1, 'Matriz', 'Empresa Exemplo Matriz', '11.222.333/0001-44', '123456789', '3550308', 'mestre', '2020-01-01 00:00:00', NULL, NULL);
+
+CREATE TABLE GFILTROS (CODCOLIGADA INT, ID INT, CODAPLICACAO VARCHAR(1));
+INSERT INTO GFILTROS VALUES (1, 1, 'P'), (1, 2, 'G');
+CREATE TABLE GCONDICAO (CODCOLIGADA INT, IDFILTRO INT, OPERADOR VARCHAR(20), VALOR VARCHAR(255));
+INSERT INTO GCONDICAO VALUES
+  (1, 1, 'IN', 'RESULTSQL(FIL.SQL01)'),
+  (1, 1, 'IN', 'RESULTSQL(FIL.SQL01)'),
+  (1, 2, '=', 'A');
+
+CREATE TABLE GFONTEDADOS (ID INT, CLASSEFONTE VARCHAR(200));
+INSERT INTO GFONTEDADOS VALUES (1, 'RM.Glb.DataProvider.GlbConsultaSQLProvider'), (2, 'RM.Glb.DataProvider.GlbTabelaProvider');
+CREATE TABLE GGRAFICO (ID INT, NOME VARCHAR(100), IDFONTEDADOS INT, PARAMSFONTEDADOS LONGTEXT);
+INSERT INTO GGRAFICO VALUES
+  (1, 'Admissoes por mes', 1, 'CODCOLIGADA=1;CODSISTEMA=P;CODSENTENCA=GRAF.SQL01'),
+  (2, 'Funcionarios por secao', 2, 'TABELA=PFUNC');
+
+CREATE TABLE RSELREL (CODCOLIGADA INT, IDRELATORIO INT, INICIO VARCHAR(255), OPERADOR VARCHAR(20));
+INSERT INTO RSELREL VALUES
+  (1, 10, 'RESULTSQL(SEL.SQL01)', 'IN'),
+  (1, 10, 'RESULTSQL(SEL.SQL02)', 'NOT IN'),
+  (1, 11, 'A', '=');
+
+CREATE TABLE HPARAM (CODCOLIGADA INT, APLICACAO VARCHAR(1), CODSENTENCA VARCHAR(30));
+INSERT INTO HPARAM VALUES (1, 'P', 'PAR.SQL01');
+
+CREATE TABLE PFUNCAO (CODCOLIGADA INT, CODIGO VARCHAR(10), NOME VARCHAR(100));
+INSERT INTO PFUNCAO VALUES (1, '001', 'ANALISTA'), (1, '002', 'GERENTE');
+CREATE TABLE PFUNC (CODCOLIGADA INT, CODPESSOA INT, CODSITUACAO VARCHAR(1), CODTIPO VARCHAR(1),
+  CODFUNCAO VARCHAR(10), RECCREATEDBY VARCHAR(50), RECCREATEDON DATETIME, RECMODIFIEDBY VARCHAR(50),
+  RECMODIFIEDON DATETIME);
+INSERT INTO PFUNC VALUES
+  (1, 1, 'A', 'N', '001', 'mestre', '2021-02-01 08:00:00', NULL, NULL),
+  (1, 2, 'D', 'T', '002', 'mestre', '2021-03-01 08:00:00', 'mestre', '2022-03-01 08:00:00'),
+  (1, 3, 'J', 'Q', '009', 'mestre', '2021-04-01 08:00:00', NULL, NULL);
+CREATE TABLE PPESSOA (CODIGO INT, NOME VARCHAR(100), CODUSUARIO VARCHAR(20));
+INSERT INTO PPESSOA VALUES (1, 'Ana Souza', 'ana'), (2, 'Bruno Lima', 'bruno');
+CREATE TABLE GUSUARIO (CODUSUARIO VARCHAR(20), STATUS INT, RECCREATEDBY VARCHAR(50),
+  RECCREATEDON DATETIME, RECMODIFIEDBY VARCHAR(50), RECMODIFIEDON DATETIME);
+INSERT INTO GUSUARIO VALUES
+  ('ana', 1, 'mestre', '2021-02-01 08:00:00', NULL, NULL),
+  ('bruno', 1, 'mestre', '2021-03-01 08:00:00', NULL, NULL),
+  ('mestre', 1, 'mestre', '2020-01-01 00:00:00', NULL, NULL);
+
+CREATE TABLE GCSTINSTPROCESSO (ID INT, IDACTION VARCHAR(100), IDMASTERACTION VARCHAR(100));
+INSERT INTO GCSTINSTPROCESSO VALUES (1, 'CstProcessoAction', 'FopFuncAction');
+CREATE TABLE GCSTINSTCUSTOMBUTTON (ID INT, IDACTION VARCHAR(100), FORMNAME VARCHAR(100));
+INSERT INTO GCSTINSTCUSTOMBUTTON VALUES (1, 'CstBotaoAction', 'FopFuncForm');
+CREATE TABLE GCSTINSTANEXO (ID INT, IDACTION VARCHAR(100), IDMASTERACTION VARCHAR(100),
+  MASTERFIELD VARCHAR(50), DETAILFIELD VARCHAR(50), EXTENDER VARCHAR(100));
+INSERT INTO GCSTINSTANEXO VALUES (1, 'CstAnexoAction', 'FopFuncAction', 'CHAPA', 'CHAPA', 'CstAnexoExtender');
+CREATE TABLE GCSTINSTACTION (ID INT, IDACTION VARCHAR(100), ACTIVE INT, TIPOACTION INT, SECURITYKEY VARCHAR(100));
+INSERT INTO GCSTINSTACTION VALUES (1, 'CstProcessoAction', 1, 2, 'CST.SEG01');
+CREATE TABLE GCSTINSTEVENTPLUGIN (ID INT, IDORIGINALCLASS VARCHAR(200), IDINTERFACE VARCHAR(200),
+  IDEVENT VARCHAR(100), SECURITYKEY VARCHAR(100));
+INSERT INTO GCSTINSTEVENTPLUGIN VALUES (1, 'RM.Fop.Func', 'IFopFuncEvents', 'AfterSave', 'CST.SEG02');
+CREATE TABLE GCSTINSTPLUGIN (ID INT, IDORIGINALCLASS VARCHAR(200), ASSEMBLYNAME VARCHAR(200), ACTIVE INT);
+INSERT INTO GCSTINSTPLUGIN VALUES (1, 'RM.Fop.Func', 'Cst.Fop.Plugin.dll', 1);
