@@ -18,3 +18,9 @@ GRANT ALL ON extrator.* TO 'extrator'@'localhost';
 GRANT ALL ON extrator.* TO 'extrator'@'127.0.0.1';
 SQL
 mariadb extrator < "$aqui/banco.sql"
+
+if ! (exec 3<>/dev/tcp/127.0.0.1/1433) 2>/dev/null; then
+    dotnet build "$aqui/ServidorSqlServer" -v q -nologo >/dev/null
+    setsid nohup mono "$aqui/ServidorSqlServer/bin/Debug/net48/ServidorSqlServer.exe" >/tmp/servidor-sqlserver.log 2>&1 < /dev/null &
+    for i in $(seq 60); do (exec 3<>/dev/tcp/127.0.0.1/1433) 2>/dev/null && break; sleep 1; done
+fi

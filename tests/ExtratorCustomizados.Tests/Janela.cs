@@ -21,6 +21,8 @@ namespace ExtratorCustomizados.Tests
     public class Janela : IDisposable
     {
         public const string InstanciaOracle = "127.0.0.1/extrator";
+        public const string ServidorSqlServer = "127.0.0.1";
+        public const string BaseSqlServer = "extrator";
         public const string Usuario = "extrator";
         public const string Senha = "extrator2026";
 
@@ -59,6 +61,16 @@ namespace ExtratorCustomizados.Tests
         {
             Campo<RadioButton>("rbOracle").Checked = true;
             Digitar("tbServidor", InstanciaOracle);
+            Digitar("tbUsuario", Usuario);
+            Digitar("tbSenha", senha);
+            Clicar("btnConnect");
+        }
+
+        public void ConectarSqlServer(string senha)
+        {
+            Campo<RadioButton>("rbSqlServer").Checked = true;
+            Digitar("tbServidor", ServidorSqlServer);
+            Digitar("tbBase", BaseSqlServer);
             Digitar("tbUsuario", Usuario);
             Digitar("tbSenha", senha);
             Clicar("btnConnect");
