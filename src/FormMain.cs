@@ -28,6 +28,21 @@ namespace ExtratorCustomizados
         public FormMain()
         {
             InitializeComponent();
+            AssociaAjuda(this.Controls);
+        }
+
+        /// <summary>
+        /// Mono raises F1's HelpRequested on the focused control alone and does not pass it on to
+        /// the form, so every control gets the form's help handler too. Where the control's
+        /// handler runs, the request counts as handled and is not passed on again.
+        /// </summary>
+        private void AssociaAjuda(Control.ControlCollection controles)
+        {
+            foreach (Control controle in controles)
+            {
+                controle.HelpRequested += new HelpEventHandler(FormMain_HelpRequested);
+                AssociaAjuda(controle.Controls);
+            }
         }
 
         /// <summary>

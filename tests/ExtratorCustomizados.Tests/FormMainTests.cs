@@ -214,7 +214,11 @@ namespace ExtratorCustomizados.Tests
         {
             using (Janela janela = new Janela())
             {
-                // A real F1 key press on the window, sent through the X display by xdotool.
+                // A real F1 key press, sent through the X display by xdotool, while the user types
+                // in a field.
+                janela.Campo<RadioButton>("rbOracle").Checked = true;
+                janela.Campo<TextBox>("tbServidor").Focus();
+                Application.DoEvents();
                 System.Drawing.Point centro = janela.Form.PointToScreen(new System.Drawing.Point(200, 300));
                 System.Diagnostics.Process.Start("xdotool", string.Format("mousemove {0} {1} key F1", centro.X, centro.Y)).WaitForExit();
                 janela.Esperar(() => janela.Mensagens.Count > 0);
