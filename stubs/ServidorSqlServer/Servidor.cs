@@ -44,7 +44,7 @@ namespace ServidorSqlServer
     {
         private const byte PreLogin = 0x12, Login7 = 0x10, LoteSql = 0x01, Atencao = 0x06, Resposta = 0x04;
         // SQL_Latin1_General_CP1_CI_AS
-        private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
+        internal static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
         private readonly TcpClient cliente;
         private readonly Stream rede;
@@ -241,12 +241,12 @@ namespace ServidorSqlServer
             int cabecalhos = BitConverter.ToInt32(lote, 0);
             string sql = Encoding.Unicode.GetString(lote, cabecalhos, lote.Length - cabecalhos);
 
+            if (banco == null)
+                return Erro(18456, "Login failed.");
             Escritor saida = new Escritor();
             // Status 0x08 or 0x10: the client asks that a pooled connection be reset.
             if ((status & 0x18) != 0)
                 EnvChange(saida, 18, BytesB(new byte[0]), BytesB(new byte[0]));
-            if (banco == null)
-                return Erro(18456, "Login failed.");
 
             try
             {
@@ -428,7 +428,7 @@ namespace ServidorSqlServer
             {
                 saida.Byte(0xE7);
                 saida.UShort(Max ? 0xFFFF : tamanho * 2);
-                saida.Bytes(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 });
+                saida.Bytes(Sessao.Collation);
             }
             saida.Byte((byte)nome.Length);
             saida.Bytes(Encoding.Unicode.GetBytes(nome));
