@@ -240,7 +240,7 @@ namespace ExtratorCustomizados
 
             try
             {
-                CarregaDadosBD carregaDadosBD = new CarregaDadosBD(this.tbServidor.Text, this.tbBase.Text, this.tbUsuario.Text, this.tbSenha.Text);
+                CarregaDadosBD carregaDadosBD = new CarregaDadosBD(paramsInput.server, paramsInput.database, paramsInput.userBD, paramsInput.pswBD);
                 try
                 {
                     paramsOutput.dtGSISTEMA = carregaDadosBD.dtGSISTEMA(this.tipoBancoDadosEnum);
