@@ -656,10 +656,8 @@ namespace ExtratorCustomizados
                     dtInfoFerramenta.WriteXml(destino + "\\INFO_GERACAO.xml", XmlWriteMode.WriteSchema);
 
                 }
+                this.CompactaArquivos();
             }
-            // This also runs when loading failed and no XML was written; it then zips whatever
-            // .xml and .txt files already sit in the destination.
-            this.CompactaArquivos();
         }
 
         /// <summary>
@@ -696,7 +694,10 @@ namespace ExtratorCustomizados
                 Directory.Delete(pastaArquivosTemporario, true);
                 MessageBox.Show("Arquivo compactado com XMLs gerados disponível em: \r\n" + "\r\n" + pastaArquivosXMLs + nomeArquivoZip, "Extrator de Objetos Customizados", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Erro ao compactar arquivos XML: " + ex.Message, "Extrator de Objetos Customizados", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
         }
 
         private DataTable LoadInfoFerramenta(InfoGeracao infoGeracao)
