@@ -798,7 +798,7 @@ namespace ExtratorCustomizados
                         textoFormula.Contains(string.Format("EXECSQL('{0}')", codigo)) ||
                         textoFormula.Contains(string.Format("RESULTSQL(\"{0}\")", codigo)) ||
                         textoFormula.Contains(string.Format("RESULTSQL('{0}')", codigo)) ||
-                        textoFormula.Contains(string.Format("PROXREGSQL('\"{0}\"')", codigo)) ||
+                        textoFormula.Contains(string.Format("PROXREGSQL(\"{0}\")", codigo)) ||
                         textoFormula.Contains(string.Format("PROXREGSQL('{0}')", codigo))
                         )
                         row["TEXTO"] = "CODCOLIGADA=" + row["CODCOLIGADA"].ToString() +
@@ -1019,7 +1019,7 @@ namespace ExtratorCustomizados
                                 {
                                     string wsURL = reader.ReadInnerXml();
                                     conexao.webServiceURL = wsURL;
-                                    iniciarLeituraConexaoDLL = false;
+                                    iniciarLeituraConexaoWS = false;
                                 }
                             }
                             // The parsed concept replaces the ICP value. An exception anywhere in

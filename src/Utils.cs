@@ -8,7 +8,7 @@ namespace ExtratorCustomizados
     {
         public string ReplaceSpecialChars(string text, string newChar)
         {
-            int i = 1;
+            int i = 0;
             StringBuilder sb = new StringBuilder(text.ToUpper());
             while (i <= sb.Length - 1)
             {

@@ -63,7 +63,7 @@ namespace ExtratorCustomizados.Tests
         public void TextoFormula_SoReferenciaSentencaDoProprioCodigo()
         {
             DataTable dt = Formatar("FormataCampoTextoFormulaRM", "dtGFORMULA", "TEXTO",
-                                    "x = ProxRegSql( 'f01' )", "PROXREGSQL('\"F01\"')", "RESULTSQL('F011')", DBNull.Value);
+                                    "x = ProxRegSql( 'f01' )", "PROXREGSQL(\"F01\")", "RESULTSQL('F011')", DBNull.Value);
 
             string referencia = "CODCOLIGADA=1; CODAPLICACAO=P;CODSENTENCA=F01/***/";
             Assert.Equal(new object[] { referencia, referencia, "", "" }, Valores(dt, "TEXTO"));

@@ -7,10 +7,10 @@ namespace ExtratorCustomizados.Tests
         private readonly Utils utils = new Utils();
 
         [Fact]
-        public void ReplaceSpecialChars_TrocaBrancosDepoisDoPrimeiroCaractere()
+        public void ReplaceSpecialChars_TrocaBrancosDesdeOPrimeiroCaractere()
         {
-            Assert.Equal(" ABC", utils.ReplaceSpecialChars("  a b\tc\n", ""));
-            Assert.Equal(" _A_B", utils.ReplaceSpecialChars("  a b", "_"));
+            Assert.Equal("ABC", utils.ReplaceSpecialChars("  a b\tc\n", ""));
+            Assert.Equal("__A_B", utils.ReplaceSpecialChars("  a b", "_"));
         }
 
         [Fact]
