@@ -92,6 +92,7 @@ namespace ExtratorCustomizados
                 this.dap.SelectCommand = com;
                 dap.Fill(dt);
                 dap.Dispose();
+                com.Dispose();
                 return dt;
             }
             catch (Exception ex)

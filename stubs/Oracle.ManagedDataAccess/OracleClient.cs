@@ -53,7 +53,7 @@ namespace Oracle.ManagedDataAccess.Client
         }
     }
 
-    public class OracleCommand
+    public class OracleCommand : IDisposable
     {
         internal MySqlCommand comando;
 
@@ -78,6 +78,11 @@ namespace Oracle.ManagedDataAccess.Client
         {
             get { return comando.CommandText; }
             set { comando.CommandText = value; }
+        }
+
+        public void Dispose()
+        {
+            comando.Dispose();
         }
     }
 
