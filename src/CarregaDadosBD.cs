@@ -30,12 +30,12 @@ namespace ExtratorCustomizados
         /// </summary>
         public void ConectarSQLServer()
         {
-            ConexaoSQLServer cnxValrelin = null;
+            ConexaoSQLServer conexao = null;
 
             try
             {
-                cnxValrelin = new ConexaoSQLServer(this.server, this.database, this.userBD, this.pswBD);
-                cnxValrelin.Conectar();
+                conexao = new ConexaoSQLServer(this.server, this.database, this.userBD, this.pswBD);
+                conexao.Conectar();
             }
             catch (Exception ex)
             {
@@ -43,7 +43,7 @@ namespace ExtratorCustomizados
             }
             finally
             {
-                cnxValrelin.Fechar();
+                conexao.Fechar();
             }
         }
 
@@ -53,12 +53,12 @@ namespace ExtratorCustomizados
         /// </summary>
         public void ConectarORACLE()
         {
-            ConexaoORACLE cnxValrelin = null;
+            ConexaoORACLE conexao = null;
 
             try
             {
-                cnxValrelin = new ConexaoORACLE(this.server, this.userBD, this.pswBD);
-                cnxValrelin.Conectar();
+                conexao = new ConexaoORACLE(this.server, this.userBD, this.pswBD);
+                conexao.Conectar();
             }
             catch (Exception ex)
             {
@@ -66,7 +66,7 @@ namespace ExtratorCustomizados
             }
             finally
             {
-                cnxValrelin.Fechar();
+                conexao.Fechar();
             }
         }
 
@@ -94,14 +94,14 @@ namespace ExtratorCustomizados
 
         private DataTable getDataTableSQLServer(string sql, string tableName)
         {
-            ConexaoSQLServer cnxValrelin = null;
+            ConexaoSQLServer conexao = null;
 
             try
             {
-                cnxValrelin = new ConexaoSQLServer(this.server, this.database, this.userBD, this.pswBD);
-                cnxValrelin.Conectar();
+                conexao = new ConexaoSQLServer(this.server, this.database, this.userBD, this.pswBD);
+                conexao.Conectar();
 
-                return cnxValrelin.getDataTable(tableName, sql);
+                return conexao.getDataTable(tableName, sql);
             }
             catch (Exception ex)
             {
@@ -111,20 +111,20 @@ namespace ExtratorCustomizados
             {
                 // The connection is closed on success and on failure, after the table has been
                 // read.
-                cnxValrelin.Fechar();
+                conexao.Fechar();
             }
         }
 
         private DataTable getDataTableORACLE(string sql, string tableName)
         {
-            ConexaoORACLE cnxValrelin = null;
+            ConexaoORACLE conexao = null;
 
             try
             {
-                cnxValrelin = new ConexaoORACLE(this.server, this.userBD, this.pswBD);
-                cnxValrelin.Conectar();
+                conexao = new ConexaoORACLE(this.server, this.userBD, this.pswBD);
+                conexao.Conectar();
 
-                return cnxValrelin.getDataTable(tableName, sql);
+                return conexao.getDataTable(tableName, sql);
             }
             catch (Exception ex)
             {
@@ -132,7 +132,7 @@ namespace ExtratorCustomizados
             }
             finally
             {
-                cnxValrelin.Fechar();
+                conexao.Fechar();
             }
         }
 
