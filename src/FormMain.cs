@@ -705,7 +705,7 @@ namespace ExtratorCustomizados
             DataTable dtRetorno = this.CarregaEstruturaDataTable();
             DataRow row = dtRetorno.NewRow();
             row["VERSAO_FERRAMENTA"] = Resources.VERSAO_FERRAMENTA;
-            row["TIPO_BASE_DADOS"] = infoGeracao.tipoBancoDadosEnum == TipoBancoDadosEnum.SqlServer ? "SQLSERVER" : "ORACLE"; ;
+            row["TIPO_BASE_DADOS"] = infoGeracao.tipoBancoDadosEnum == TipoBancoDadosEnum.SqlServer ? "SQLSERVER" : "ORACLE";
             // The column starts as DBNull, which concatenates as empty, so two files give
             // "1-GSISTEMA.xml;2-RRELAT.xml;" with a trailing semicolon; with no files it stays
             // DBNull.
@@ -720,16 +720,11 @@ namespace ExtratorCustomizados
         private DataTable CarregaEstruturaDataTable()
         {
             DataTable dtRetorno = new DataTable("INFO_GERACAO");
-            DataColumn col1 = new DataColumn("VERSAO_FERRAMENTA", typeof(string));
-            dtRetorno.Columns.Add(col1);
-            DataColumn col2 = new DataColumn("TIPO_BASE_DADOS", typeof(string));
-            dtRetorno.Columns.Add(col2);
-            DataColumn col3 = new DataColumn("ARQUIVOS_EXPORTADOS", typeof(string));
-            dtRetorno.Columns.Add(col3);
-            DataColumn col4 = new DataColumn("LISTA_WARNINGS", typeof(string));
-            dtRetorno.Columns.Add(col4);
-            DataColumn col5 = new DataColumn("STATUS_FINAL_PROC", typeof(string));
-            dtRetorno.Columns.Add(col5);
+            dtRetorno.Columns.Add("VERSAO_FERRAMENTA", typeof(string));
+            dtRetorno.Columns.Add("TIPO_BASE_DADOS", typeof(string));
+            dtRetorno.Columns.Add("ARQUIVOS_EXPORTADOS", typeof(string));
+            dtRetorno.Columns.Add("LISTA_WARNINGS", typeof(string));
+            dtRetorno.Columns.Add("STATUS_FINAL_PROC", typeof(string));
             return dtRetorno;
         }
 
@@ -931,24 +926,21 @@ namespace ExtratorCustomizados
                                     // GetAttribute with a qualified name matches the literal
                                     // prefix "i", so a document that binds that namespace to
                                     // another prefix yields null here.
-                                    string type = reader.GetAttribute("i:type");
-                                    conexao.tipoConexaoConceito = utils.GetEnumTipoConexaoConceito(type);
+                                    conexao.tipoConexaoConceito = utils.GetEnumTipoConexaoConceito(reader.GetAttribute("i:type"));
                                     iniciarLeituraConexao = true;
                                 }
 
                                 // Nome da Conexão
                                 if (reader.NodeType == XmlNodeType.Element && reader.LocalName == "Name" && iniciarLeituraConexao)
                                 {
-                                    string cpyName = reader.ReadInnerXml();
-                                    conexao.nomeConexao = cpyName;
+                                    conexao.nomeConexao = reader.ReadInnerXml();
                                     iniciarLeituraConexao = true;
                                 }
 
                                 // Tipo da Conexão - Origem ou Destino
                                 if (reader.NodeType == XmlNodeType.Element && reader.LocalName == "AccessType" && iniciarLeituraConexao)
                                 {
-                                    string access = reader.ReadInnerXml();
-                                    conexao.tipoOrigemDestino = utils.GetEnumTipoOrigemDestino(access);
+                                    conexao.tipoOrigemDestino = utils.GetEnumTipoOrigemDestino(reader.ReadInnerXml());
                                     iniciarLeituraConexao = false;
 
                                     // AccessType closes the common part of a connection and
@@ -976,49 +968,42 @@ namespace ExtratorCustomizados
                                 // Conexão BD
                                 if (reader.NodeType == XmlNodeType.Element && reader.LocalName == "FilterTableOriginalName" && iniciarLeituraConexaoBD)
                                 {
-                                    string table = reader.ReadInnerXml();
-                                    conexao.tabela = table;
+                                    conexao.tabela = reader.ReadInnerXml();
                                     iniciarLeituraConexaoBD = true;
                                 }
                                 if (reader.NodeType == XmlNodeType.Element && reader.LocalName == "ProviderName" && iniciarLeituraConexaoBD)
                                 {
-                                    string provider = reader.ReadInnerXml();
-                                    conexao.provider = provider;
+                                    conexao.provider = reader.ReadInnerXml();
                                     iniciarLeituraConexaoBD = false;
                                 }
 
                                 // Conexão DataServer
                                 if (reader.NodeType == XmlNodeType.Element && reader.LocalName == "DataServerName" && iniciarLeituraConexaoDataServer)
                                 {
-                                    string dataServerName = reader.ReadInnerXml();
-                                    conexao.dataServerName = dataServerName;
+                                    conexao.dataServerName = reader.ReadInnerXml();
                                     iniciarLeituraConexaoDataServer = false;
                                 }
 
                                 // Conexão DLL
                                 if (reader.NodeType == XmlNodeType.Element && reader.LocalName == "AssemblyName" && iniciarLeituraConexaoDLL)
                                 {
-                                    string assemblyName = reader.ReadInnerXml();
-                                    conexao.assemblyName = assemblyName;
+                                    conexao.assemblyName = reader.ReadInnerXml();
                                     iniciarLeituraConexaoDLL = true;
                                 }
                                 if (reader.NodeType == XmlNodeType.Element && reader.LocalName == "TypeName" && iniciarLeituraConexaoDLL)
                                 {
-                                    string typeName = reader.ReadInnerXml();
-                                    conexao.typeName = typeName;
+                                    conexao.typeName = reader.ReadInnerXml();
                                     iniciarLeituraConexaoDLL = false;
                                 }
                                 // Conexão WebService
                                 if (reader.NodeType == XmlNodeType.Element && reader.LocalName == "WebServiceMethod" && iniciarLeituraConexaoWS)
                                 {
-                                    string wsMethod = reader.ReadInnerXml();
-                                    conexao.webServiceMethod = wsMethod;
+                                    conexao.webServiceMethod = reader.ReadInnerXml();
                                     iniciarLeituraConexaoWS = true;
                                 }
                                 if (reader.NodeType == XmlNodeType.Element && reader.LocalName == "WebServiceURL" && iniciarLeituraConexaoWS)
                                 {
-                                    string wsURL = reader.ReadInnerXml();
-                                    conexao.webServiceURL = wsURL;
+                                    conexao.webServiceURL = reader.ReadInnerXml();
                                     iniciarLeituraConexaoWS = false;
                                 }
                             }
